@@ -1,0 +1,11 @@
+namespace SharpRegLib
+{
+    /// <summary>
+    /// Reference holder so that a bound value stays shared between the caller and the registry
+    /// object.
+    /// </summary>
+    public class WrapperFloat
+    {
+        public float Val;
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace SharpRegLib
+{
+    /// <summary>
+    /// Reference holder so that a bound value stays shared between the caller and the registry
+    /// object.
+    /// </summary>
+    public class WrapperUInt16
+    {
+        public UInt16 Val;
+    }
+}
