@@ -28,10 +28,7 @@ namespace SharpRegLib
             {
                 srcBytes.Add(bytes[k]);
             }
-            // The result of WriteBinary is ignored, so this method returns true even when the
-            // write fails.
-            m_pKey.WriteBinary(m_strName, srcBytes);
-            return true;
+            return m_pKey.WriteBinary(m_strName, srcBytes);
         }
 
         public override bool Read()

@@ -249,7 +249,7 @@ namespace CylaLin
         /// current flags.
         /// </summary>
         private void MyContextMenuBuilder(ZedGraphControl control, ContextMenuStrip menuStrip,
-                Point mousePt)
+                Point mousePt, ZedGraphControl.ContextMenuObjectState objState)
         {
             ToolStripMenuItem logScaleMenuItem = new ToolStripMenuItem();
             logScaleMenuItem.Checked = bLog;
@@ -332,7 +332,7 @@ namespace CylaLin
                                 GraphPane pane, CurveItem curve, int iPt)
         {
             XDate x = curve[iPt].X;
-            TimeSpan ts = x.DateTime - new XDate(0).DateTime;
+            TimeSpan ts = x.DateTime - new XDate(0d).DateTime;
             double val = curve[iPt].Y;
 
             if (ts.TotalHours < 1)

@@ -9,6 +9,7 @@ namespace WinApiLib
 	{
 		public static void WriteDetails(Exception e)
 		{
+			System.Diagnostics.Trace.WriteLine(GetDetails(e));
 		}
 
 		/// <summary>
