@@ -154,10 +154,9 @@ namespace IPCUGAChannelRemoting
             // The counter lets RGA commands overlap: only the first Begin opens the window and
             // only the last End closes it. With 3 overlapping calls, the count goes 1, 2, 3, then
             // 2, 1, 0, and only the moves to 1 and to 0 touch the events.
-            Interlocked.Increment(ref m_nRGALocks);
-            // The count is read again after the increment rather than using the value Increment
-            // returns, so two threads racing here can both see 2 and skip opening the window.
-            if (m_nRGALocks == 1)
+            // The value Increment returns is tested, so of two threads racing here exactly one
+            // sees 1 and opens the window.
+            if (Interlocked.Increment(ref m_nRGALocks) == 1)
             {
                 RGACommandEnd.Reset();
                 RGACommandBegin.Set();
@@ -166,8 +165,7 @@ namespace IPCUGAChannelRemoting
 
         public static void EndRGACommand()
         {
-            Interlocked.Decrement(ref m_nRGALocks);
-            if (m_nRGALocks == 0)
+            if (Interlocked.Decrement(ref m_nRGALocks) == 0)
             {
                 RGACommandBegin.Reset();
                 RGACommandEnd.Set();
@@ -192,14 +190,23 @@ namespace IPCUGAChannelRemoting
 
         public static void ReleaseAllCommands()
         {
+            ReleaseRGACommands();
+            ReleaseUGACommands();
         }
 
+        /// <summary>
+        /// Closes the RGA window whatever the count, and lets every waiter go.
+        /// </summary>
         public static void ReleaseRGACommands()
         {
+            Interlocked.Exchange(ref m_nRGALocks, 0);
+            RGACommandBegin.Reset();
+            RGACommandEnd.Set();
         }
 
         public static void ReleaseUGACommands()
         {
+            EndUGACommand();
         }
 
 
