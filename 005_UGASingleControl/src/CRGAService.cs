@@ -15,11 +15,11 @@ namespace UGASingleControl
 
         private EventWaitHandle      waitHandle = null;
         private System.Threading.ReaderWriterLock rwLock = null;
-        private CUGAControl mainFrame = null;
+        private CUGABaseControl mainFrame = null;
         
         
         
-        public CRGAService(CUGAControl _mainFrame)
+        public CRGAService(CUGABaseControl _mainFrame)
         {
             mainFrame=_mainFrame;
             waitHandle = new AutoResetEvent(false);

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Forms;
 using CylaLin;
 using ZedGraph;
-using IPCUGAData;
 
 
 namespace UGASingleControl

@@ -8,7 +8,6 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Windows.Forms;
 
-using LedControl;
 using InstrumentLib;
 using UGAUtilLib;
 using CylaLin;

@@ -93,10 +93,9 @@ namespace UGASingleControl
         {
             if (_parent == null) return;
             Object[] ps = new Object[] { this, EventArgs.Empty };
-            // BeginInvoke plus EndInvoke runs CloseGraph on the owner's thread and blocks until it
-            // returns, with this form as sender.
-            IAsyncResult result = _parent.BeginInvoke(new EventHandler(_parent.CloseGraph), ps);
-            _parent.EndInvoke(result);
+            // Invoke runs CloseGraph on the owner's thread and blocks until it returns, with this
+            // form as sender; on the owner's own thread it calls it directly.
+            _parent.Invoke(new EventHandler(_parent.CloseGraph), ps);
             // Cancelling keeps the form and its graph alive after the owner has handled the close.
             // A form with no owner closes normally.
             e.Cancel = true;

@@ -47,6 +47,8 @@ namespace UGASingleControl
             newTaskEvent = new AutoResetEvent(false);
             // Starts signalled because the queue starts empty.
             noTaskEvent = new AutoResetEvent(true);
+            // Made here, not on the worker thread, so AddTask right after StartWork finds it.
+            taskQueue = new Queue<CTask>();
         }
 
         /// <summary>
@@ -54,15 +56,13 @@ namespace UGASingleControl
         /// </summary>
         public bool StartWork()
         {
+            // A run that is still active is stopped first, outside the lock that the worker thread
+            // takes to finish its last task; if it fails to end within the timeout, no second
+            // thread is started.
+            if (!StopWork())//Stop previous instance
+                return false;
             lock (this)
             {
-                 if (bRunning)
-                {
-                    // A run that is still active is stopped first; if it fails to end within the
-                    // timeout, no second thread is started.
-                    if (!StopWork())//Stop previous instance
-                        return false;
-                }
                 bRunning = true;//Now we have to run new go
             }
             Thread thread = new Thread(new ParameterizedThreadStart(WorkFunc));
@@ -114,12 +114,6 @@ namespace UGASingleControl
         /// </summary>
         public void Go()
         {
-            // The queue is created by the worker thread, so AddTask before the first StartWork
-            // would find it null.
-            if (taskQueue == null)
-            {
-                taskQueue = new Queue<CTask>();
-            }
             // Cleared on each run so a signal left by an earlier run cannot release StopWork
             // before this loop has ended.
             waitHandle.Reset();//Set the handle to non-signaled state. The StopWork() function block at this EventWaitHandle variable.

@@ -4,10 +4,8 @@ using System.Timers;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Http;
-using IPAddressControlLib;
 using InstrumentLib;
 using Timer = System.Windows.Forms.Timer;
-using IPCUGAData;
 using IPCUGAChannelRemoting;
 using System.Drawing.Imaging;
 

@@ -1,0 +1,6 @@
+namespace UGASingleControl
+{
+    public enum ControlType { UGA };
+
+    public enum CurrentModeType { none };
+}
