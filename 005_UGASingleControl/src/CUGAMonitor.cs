@@ -50,13 +50,10 @@ namespace UGASingleControl
         /// </summary>
         public bool StartMonitor()
         {
+            if (!StopMonitor())
+                return false;
             lock (this)
             {
-                if (bRunning)
-                {
-                    if (!StopMonitor())
-                        return false;
-                }
                 bRunning = true;
             }
             Thread thread = new Thread(new ParameterizedThreadStart(MonitorFunc));
