@@ -34,37 +34,21 @@ namespace InstrumentLib
 
         private bool Answer(string strStored, out string str)
         {
-            str = IsReady() ? strStored : "";
-            return IsReady();
+            bool bReady = IsReady();
+            str = bReady ? strStored : "";
+            return bReady;
         }
 
-        private bool Store(ref string strStored, string str)
+        /// <summary>
+        /// Stores the value of a Set or a state call in its field, or refuses it.
+        /// </summary>
+        private bool Record<T>(ref T stored, T value)
         {
             if (!IsReady())
             {
                 return false;
             }
-            strStored = str;
-            return true;
-        }
-
-        private bool Record(ref bool bState, bool bValue)
-        {
-            if (!IsReady())
-            {
-                return false;
-            }
-            bState = bValue;
-            return true;
-        }
-
-        private bool Record(ref ComponentState eState, ComponentState eValue)
-        {
-            if (!IsReady())
-            {
-                return false;
-            }
-            eState = eValue;
+            stored = value;
             return true;
         }
 
@@ -85,20 +69,11 @@ namespace InstrumentLib
         public override bool QueryPressureUnits(out string str) { return Answer(m_ePressureUnits.ToString(), out str); }
         public override bool QuerySerialNumber(out string str) { return Answer(m_strSerialNumber, out str); }
 
-        public override bool SetGateway(string str) { return Store(ref m_strGateway, str); }
-        public override bool SetIP(string str) { return Store(ref m_strIP, str); }
-        public override bool SetSubnetMask(string str) { return Store(ref m_strSubnetMask, str); }
-        public override bool SetLoginName(string str) { return Store(ref m_strLoginName, str); }
-        public override bool SetPassword(string str) { return Store(ref m_strPassword, str); }
-
-        public override bool SetPressureUnits(PRESSURE_UNITS units)
-        {
-            if (!IsReady())
-            {
-                return false;
-            }
-            m_ePressureUnits = units;
-            return true;
-        }
+        public override bool SetGateway(string str) { return Record(ref m_strGateway, str); }
+        public override bool SetIP(string str) { return Record(ref m_strIP, str); }
+        public override bool SetSubnetMask(string str) { return Record(ref m_strSubnetMask, str); }
+        public override bool SetLoginName(string str) { return Record(ref m_strLoginName, str); }
+        public override bool SetPassword(string str) { return Record(ref m_strPassword, str); }
+        public override bool SetPressureUnits(PRESSURE_UNITS units) { return Record(ref m_ePressureUnits, units); }
     }
 }
