@@ -12,7 +12,7 @@ namespace UGALib.Tests
         public void EncryptThenDecryptGivesTheTextBack()
         {
             TeaEncrypt tea = new TeaEncrypt();
-            foreach (string str in new[] { "a", "ab", "odd text", "even tex", "COM3;9600;8N1" })
+            foreach (string str in new[] { "a", "ab", "odd text", "even tex", "COM3;9600;8N1", "µ", "Größe 5 µbar" })
             {
                 string strCipher = tea.EncryptString(str, "secret");
                 Assert.NotEqual(str, strCipher);

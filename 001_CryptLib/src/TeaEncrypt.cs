@@ -13,11 +13,11 @@ namespace CryptLib {
 			if (Data.Length == 0) { return ""; }
 
 			uint[] v = FormatKey(Key);
-			if (Data.Length % 2 != 0) {
+			if (Encoding.UTF8.GetByteCount(Data) % 2 != 0) {
 				Data = Data + '\0';
 			}
 
-			byte[] input = Encoding.ASCII.GetBytes(Data);
+			byte[] input = Encoding.UTF8.GetBytes(Data);
 			string output = string.Empty;
 			uint[] toEncrypt = new uint[2];
 
@@ -46,7 +46,7 @@ namespace CryptLib {
 				output[positionOfOutput++] = (byte)toDecrypt[0];
 				output[positionOfOutput++] = (byte)toDecrypt[1];
 			}
-			string outputString = Encoding.ASCII.GetString(output, 0,
+			string outputString = Encoding.UTF8.GetString(output, 0,
 				output.Length);
 			if (outputString[outputString.Length - 1] == 0) {
 				outputString = outputString.Substring(0, outputString.Length - 1);
