@@ -11,11 +11,6 @@ namespace UGALib.Tests
     {
         private const string strRoot = @"Software\UGALibTests";
 
-        public SharpRegLibTests()
-        {
-            Registry.CurrentUser.CreateSubKey(strRoot + @"\Child").Close();
-        }
-
         public void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(strRoot, false);
@@ -49,24 +44,40 @@ namespace UGALib.Tests
             Assert.Equal(-3.5e-7, d.Val);
             Assert.Equal("COM3", sb.ToString());
             Assert.True(b.Val);
+
+            // An opened key as the hive stays open for every value and child of the tree.
+            using (RegistryKey hive = Registry.CurrentUser.OpenSubKey(strRoot, true))
+            {
+                CRegistryKey tree = new CRegistryKey(hive, "Child");
+                CRegistryKey grandchild = new CRegistryKey(tree, "Grandchild");
+                tree.Bind("u16", ref u16);
+                grandchild.Bind("str", ref sb);
+                Assert.True(tree.Write());
+                Assert.True(tree.Read());
+                Assert.Equal("COM3", sb.ToString());
+            }
         }
 
         [Fact]
-        public void MissingSubKeyFailsWriteAndReadWithMessage()
+        public void ReadOnlyHiveFailsWriteAndMissingSubKeyFailsRead()
         {
             WrapperFloat f = new WrapperFloat { Val = 1 };
             WrapperDouble d = new WrapperDouble { Val = 1 };
-            CRegistryKey keyFloat = new CRegistryKey(Registry.CurrentUser, strRoot + @"\Missing");
-            keyFloat.Bind("f", ref f);
-            CRegistryKey keyDouble = new CRegistryKey(Registry.CurrentUser, strRoot + @"\Missing");
-            keyDouble.Bind("d", ref d);
-
-            foreach (CRegistryKey key in new[] { keyFloat, keyDouble })
+            Registry.CurrentUser.CreateSubKey(strRoot).Close();
+            using (RegistryKey hive = Registry.CurrentUser.OpenSubKey(strRoot))
             {
-                Assert.False(key.Write());
-                Assert.Equal(@"Cannot create/open the specified sub-key:Software\UGALibTests\Missing", key.GetErrorMessage());
-                Assert.False(key.Read());
-                Assert.Equal(@"Cannot open the specified sub-key:Software\UGALibTests\Missing", key.GetErrorMessage());
+                CRegistryKey keyFloat = new CRegistryKey(hive, "Missing");
+                keyFloat.Bind("f", ref f);
+                CRegistryKey keyDouble = new CRegistryKey(hive, "Missing");
+                keyDouble.Bind("d", ref d);
+
+                foreach (CRegistryKey key in new[] { keyFloat, keyDouble })
+                {
+                    Assert.False(key.Write());
+                    Assert.Equal("Cannot write to the registry key.", key.GetErrorMessage());
+                    Assert.False(key.Read());
+                    Assert.Equal("Cannot open the specified sub-key:Missing", key.GetErrorMessage());
+                }
             }
             Assert.Equal(1, f.Val);
             Assert.Equal(1, d.Val);
@@ -95,6 +106,22 @@ namespace UGALib.Tests
             Assert.Equal(new List<byte> { 1, 2, 255 }, lst);
             Assert.Equal(typeof(byte[]), key.GetValueType(Registry.CurrentUser, strRoot, "bin"));
             Assert.Equal(typeof(string), key.GetValueType(Registry.CurrentUser, strRoot, "s"));
+
+            using (RegistryKey raw = Registry.CurrentUser.OpenSubKey(strRoot, true))
+            {
+                raw.SetValue("neg", -1, RegistryValueKind.DWord);
+                raw.SetValue("big", 70000, RegistryValueKind.DWord);
+            }
+            Assert.True(key.ReadDword("neg", out dw));
+            Assert.Equal(uint.MaxValue, dw);
+            Assert.False(key.ReadDword("s", out dw));
+            Assert.False(key.ReadWord("big", out w));
+            Assert.False(key.ReadBinary("s", ref lst));
+            using (RegistryKey hive = Registry.CurrentUser.OpenSubKey("Software"))
+            {
+                Assert.Equal(typeof(int), key.GetValueType(hive, "UGALibTests", "w"));
+                Assert.NotNull(hive.OpenSubKey("UGALibTests"));
+            }
 
             Assert.False(key.ReadDword("none", out dw));
             Assert.Equal("Cannot open the specified value:none", key.GetErrorMessage());

@@ -168,23 +168,26 @@ namespace SharpRegLib
                     return false;
                 }
 
-                appKey.Close();
-                // Closes the shared hive handle after each successful access, so any later call on
-                // this key or its children runs against that closed hive.
-                m_hiveKey.Close();
+                // A DWORD comes back as an int, so its high bit reads as the sign; a value stored as
+                // text is parsed, and text that is not a number fails the read.
+                dwValue = (o is int) ? unchecked((uint)(int)o) : UInt32.Parse(o.ToString());
             }
             catch (Exception e)
             {
                 m_strErrorMessage = e.Message;
                 return false;
             }
+            finally
+            {
+                if (appKey != null)
+                {
+                    appKey.Close();
+                }
+            }
 
             // Unlike the other methods, this one clears the error message to null rather than to
             // an empty string.
             m_strErrorMessage = null;
-            // The value is parsed from its text form, so stored data that is not numeric text
-            // throws here, outside the try block.
-            dwValue = UInt32.Parse(o.ToString());
 
             return true;
         }
@@ -195,9 +198,8 @@ namespace SharpRegLib
 
             try
             {
-                // Opened writable, but an existing subkey is required because OpenSubKey never
-                // creates one.
-                hKey = m_hiveKey.OpenSubKey(m_strPath, true);
+                // Opened writable, and created when it does not exist yet.
+                hKey = m_hiveKey.CreateSubKey(m_strPath);
 
                 if (hKey == null)
                 {
@@ -206,11 +208,9 @@ namespace SharpRegLib
                     return false;
                 }
 
-                // Without an explicit kind, the registry infers it from the runtime type; a uint
-                // is not an int, so it is stored as text rather than as a DWORD.
-                hKey.SetValue(szKey, dwData);
+                // Stored as a DWORD; the registry takes it as an int, with the same 32 bits.
+                hKey.SetValue(szKey, unchecked((int)dwData), RegistryValueKind.DWord);
                 hKey.Close();
-                m_hiveKey.Close();
             }
             catch (Exception e)
             {
@@ -249,19 +249,23 @@ namespace SharpRegLib
                     return false;
                 }
 
-                appKey.Close();
-                m_hiveKey.Close();
+                // Stored values above 65535 or non-numeric text fail the read.
+                Value = UInt16.Parse(o.ToString());
             }
             catch (Exception e)
             {
                 m_strErrorMessage = e.Message;
                 return false;
             }
+            finally
+            {
+                if (appKey != null)
+                {
+                    appKey.Close();
+                }
+            }
 
             m_strErrorMessage = "";
-            // UInt16.Parse throws for stored values above 65535 or for non-numeric text, and this
-            // happens outside the try block.
-            Value = UInt16.Parse(o.ToString());
             return true;
         }
 
@@ -271,7 +275,7 @@ namespace SharpRegLib
 
             try
             {
-                hKey = m_hiveKey.OpenSubKey(m_strPath, true);
+                hKey = m_hiveKey.CreateSubKey(m_strPath);
 
                 if (hKey == null)
                 {
@@ -283,7 +287,6 @@ namespace SharpRegLib
                 // Stored as a 32-bit DWORD even though the value is only 16 bits wide.
                 hKey.SetValue(szKey, Data, RegistryValueKind.DWord);
                 hKey.Close();
-                m_hiveKey.Close();
             }
             catch (Exception e)
             {
@@ -321,14 +324,18 @@ namespace SharpRegLib
                                         + szKey;
                     return false;
                 }
-
-                hKey.Close();
-                m_hiveKey.Close();
             }
             catch (Exception e)
             {
                 m_strErrorMessage = e.Message;
                 return false;
+            }
+            finally
+            {
+                if (hKey != null)
+                {
+                    hKey.Close();
+                }
             }
 
             m_strErrorMessage = "";
@@ -344,7 +351,7 @@ namespace SharpRegLib
 
             try
             {
-                hKey = m_hiveKey.OpenSubKey(m_strPath, true);
+                hKey = m_hiveKey.CreateSubKey(m_strPath);
 
                 if (hKey == null)
                 {
@@ -355,7 +362,6 @@ namespace SharpRegLib
 
                 hKey.SetValue(szKey, strData);
                 hKey.Close();
-                m_hiveKey.Close();
             }
             catch (Exception e)
             {
@@ -375,6 +381,7 @@ namespace SharpRegLib
         {
             Object o = null;
             RegistryKey hKey = null;
+            byte[] bytes = null;
 
             try
             {
@@ -396,19 +403,24 @@ namespace SharpRegLib
                     return false;
                 }
 
-                hKey.Close();
-                m_hiveKey.Close();
+                // A stored value that is not REG_BINARY fails the read.
+                bytes = (byte[])o;
             }
             catch (Exception e)
             {
                 m_strErrorMessage = e.Message;
                 return false;
             }
+            finally
+            {
+                if (hKey != null)
+                {
+                    hKey.Close();
+                }
+            }
 
             m_strErrorMessage = "";
 
-            // The cast throws outside the try block if the stored value is not REG_BINARY.
-            byte[] bytes = (byte[])o;
             for (int k = 0; k < bytes.Length; ++k)
             {
                 lstByte.Add(bytes[k]);
@@ -423,7 +435,7 @@ namespace SharpRegLib
 
             try
             {
-                hKey = m_hiveKey.OpenSubKey(m_strPath, true);
+                hKey = m_hiveKey.CreateSubKey(m_strPath);
 
                 if (hKey == null)
                 {
@@ -440,7 +452,6 @@ namespace SharpRegLib
 
                 hKey.SetValue(szKey, bytes);
                 hKey.Close();
-                m_hiveKey.Close();
             }
             catch (Exception e)
             {
@@ -481,15 +492,18 @@ namespace SharpRegLib
                                         + strValue;
                     return null;
                 }
-
-                appKey.Close();
-                // This closes the hive key that the caller passed in.
-                hiveKey.Close();
             }
             catch (Exception e)
             {
                 m_strErrorMessage = e.Message;
                 return null;
+            }
+            finally
+            {
+                if (appKey != null)
+                {
+                    appKey.Close();
+                }
             }
 
             m_strErrorMessage = "";
