@@ -52,6 +52,8 @@ namespace UGALib.Tests
                 CProbeLin lin = ShowInForm(form);
                 CurveList curves = lin.Graph.GraphPane.CurveList;
                 Assert.Equal("Pressure", lin.Graph.GraphPane.Title.Text);
+                lin.RefreshGraph(null, EventArgs.Empty);
+                Assert.True(lin.Empty);
 
                 lin.AddTime(5);
                 lin.AddToCurve(0, 1.5);
@@ -76,6 +78,13 @@ namespace UGALib.Tests
                 Assert.True(lin.Empty);
                 Assert.Equal(0, curves[0].Points.Count);
                 Assert.Equal(0, curves[1].Points.Count);
+
+                CylaLin.CylaLin clone = (CylaLin.CylaLin)lin.Clone();
+                clone.AddTime(7);
+                clone.AddToCurve(0, 5);
+                clone.AddToCurve(1, 6);
+                clone.RefreshGraph(null, EventArgs.Empty);
+                Assert.Equal(6, curves[1].Points[0].Y);
             }
         }
 

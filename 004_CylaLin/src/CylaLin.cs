@@ -29,10 +29,14 @@ namespace CylaLin
         public object Clone()
         {
             // MemberwiseClone copies references, so the clone shares the same graph control and
-            // curves. Only the pending buffers are new and empty.
+            // curves. Only the pending buffers are new and empty, one for each curve.
             CylaLin o = (CylaLin)MemberwiseClone();
             o.dataBuffer=new List<List<double>>();
             o.timeBuffer=new List<XDate>();
+            for (int i = 0; i < dataBuffer.Count; i++)
+            {
+                o.dataBuffer.Add(new List<double>());
+            }
             return o;
         }
 
@@ -162,7 +166,7 @@ namespace CylaLin
                             bNeedRefresh = true;
                         }
 
-                        nData++;
+                        nData += dataBuffer[0].Count;
                     }
                 }
             }
