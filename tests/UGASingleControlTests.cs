@@ -49,6 +49,12 @@ namespace UGALib.Tests
             }
         }
 
+        private class CLostLineInstrument : CUGADummyInstrument
+        {
+            public CLostLineInstrument(CConnector connector) : base(connector) { }
+            public override bool QueryGateway(out string str) { throw new IOException("line lost"); }
+        }
+
         private class CRecordTask : CTask
         {
             private List<int> m_list;
@@ -168,6 +174,9 @@ namespace UGALib.Tests
             }
             WaitFor(() => worker.GetCount() == 0);
             Assert.Equal(new[] { 1, 2, 3 }, list);
+            Assert.True(worker.StartWork());
+            worker.AddTask(new CRecordTask(list, 4));
+            WaitFor(() => list.Count == 4);
             Assert.True(worker.StopWork());
         }
 
@@ -263,6 +272,16 @@ namespace UGALib.Tests
         }
 
         [Fact]
+        public void WizardUnlocksTheMonitorWhenAQueryThrows()
+        {
+            new CLostLineInstrument(m_connector);
+            Start();
+            Assert.Throws<IOException>(() => m_control.Wizard());
+            int nUpdates = m_control.nUpdates;
+            WaitFor(() => m_control.nUpdates > nUpdates);
+        }
+
+        [Fact]
         public void MonitorUpdatesFieldsOnlyWhileUnlocked()
         {
             Start();
@@ -329,6 +348,7 @@ namespace UGALib.Tests
             graph.Clear();
             Assert.Equal(0, pane.CurveList[0].Points.Count);
 
+            graph.ShowGraphControl();
             graph.Close();
             Assert.Equal(1, m_control.nCloseGraphs);
             Assert.True(graph.Visible);
@@ -367,7 +387,7 @@ namespace UGALib.Tests
             string strLabel = "Base:" + new string(' ', 10);
             Assert.Equal(strLabel + "2 Torr", m_control.Format(PRESSURE_UNITS.TORR, 2));
             Assert.Equal(strLabel + "267 Pa", m_control.Format(PRESSURE_UNITS.PA, 2));
-            Assert.Equal(strLabel + "0.00267 bar", m_control.Format(PRESSURE_UNITS.KPA, 2));
+            Assert.Equal(strLabel + "0.267 kPa", m_control.Format(PRESSURE_UNITS.KPA, 2));
             Assert.Equal(strLabel + "2.67 mbar", m_control.Format(PRESSURE_UNITS.MBAR, 2));
             Assert.Equal(strLabel + "0.00263 atm", m_control.Format(PRESSURE_UNITS.ATM, 2));
             Assert.Equal(0x12345678, m_control.ReadInt(new byte[] { 0x78, 0x56, 0x34, 0x12 }));

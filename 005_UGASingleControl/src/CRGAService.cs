@@ -11,7 +11,7 @@ namespace UGASingleControl
     {
         private CBaseUGAInstrument   _instrument;
 
-        private bool                 bRunning = false;
+        private volatile bool        bRunning = false;
 
         private EventWaitHandle      waitHandle = null;
         private System.Threading.ReaderWriterLock rwLock = null;
@@ -22,7 +22,8 @@ namespace UGASingleControl
         public CRGAService(CUGABaseControl _mainFrame)
         {
             mainFrame=_mainFrame;
-            waitHandle = new AutoResetEvent(false);
+            // Manual reset, so every StopService waiting on the same run is released.
+            waitHandle = new ManualResetEvent(false);
             rwLock = new System.Threading.ReaderWriterLock();
         }
         /// <summary>
@@ -71,6 +72,7 @@ namespace UGASingleControl
                     }
                 }
 
+                waitHandle.Reset();
                 bRunning = true;
             }
 

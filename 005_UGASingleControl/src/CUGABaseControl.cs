@@ -166,10 +166,10 @@ namespace UGASingleControl {
             }
             
             // Monitor commands stay locked for the whole wizard so polling does not interleave
-            // with the query and set traffic on the serial link. Every exit after this point must
-            // reach UnlockUGACommands. An exception from a query or from the dialog would leave
-            // the lock held.
+            // with the query and set traffic on the serial link. Every exit after this point,
+            // an exception from a query or from the dialog too, reaches UnlockUGACommands.
             monitor.LockUGACommands();
+            try {
 
             WizardDialog wizard = new WizardDialog();            
 
@@ -198,8 +198,9 @@ namespace UGASingleControl {
                 _instrument.SetPassword(wizard.Password.Text);
                 _instrument.SetPressureUnits(wizard.PressureUnits);
             }
-
-            monitor.UnlockUGACommands();
+            } finally {
+                monitor.UnlockUGACommands();
+            }
         }
 
         #endregion
@@ -544,15 +545,14 @@ namespace UGASingleControl {
         }
 
         /// <summary>
-        /// The buffer must hold at least 4 bytes. The count returned by Read is ignored, so a short
-        /// read decodes leftover buffer bytes. The value is little-endian on usual Windows
-        /// hardware.
+        /// The buffer must hold at least 4 bytes. A read that gets fewer than 4 bytes, as at the end
+        /// of the stream, returns false. The value is little-endian on usual Windows hardware.
         /// </summary>
         protected bool ReadInteger(BinaryReader br, byte[] buf, out int nVal)
         {
-            br.Read(buf, 0, 4);
+            int nRead = br.Read(buf, 0, 4);
             nVal = BitConverter.ToInt32(buf, 0);
-            return true;
+            return nRead == 4;
         }
 
         /// <summary>
@@ -587,10 +587,8 @@ namespace UGASingleControl {
                     strUnits = "Pa";
                     break;
                 case PRESSURE_UNITS.KPA:
-                    // The KPA case multiplies by 0.001333 and labels the result "bar". Any change
-                    // to one of these must be matched in the other.
-                    gageValue = gageValue * 0.001333;
-                    strUnits = "bar";
+                    gageValue = gageValue * 0.13333;
+                    strUnits = "kPa";
                     break;
                 case PRESSURE_UNITS.MBAR:
                     gageValue = gageValue * 1.3333;

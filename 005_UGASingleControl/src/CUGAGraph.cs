@@ -115,6 +115,8 @@ namespace UGASingleControl
             _gr.TabIndex = 0;
             _gr.Title = null;
             _gr.YAxisTitle = null;
+            // Removed first, so that ShowGraphControl, which runs this again, adds no second handler.
+            _gr.Load -= new System.EventHandler(_gr.OnGraphLoad);
             _gr.Load += new System.EventHandler(_gr.OnGraphLoad);
 
             this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 16F);
@@ -124,6 +126,7 @@ namespace UGASingleControl
             this.Controls.Add(_gr);
             this.Name = "CUGAGraph";
             this.Text = "CUGAGraph";
+            this.FormClosing -= new FormClosingEventHandler(this.OnFormClosing);
             this.FormClosing += new FormClosingEventHandler(this.OnFormClosing);
             this.ResumeLayout(false);
         }
