@@ -4,6 +4,7 @@
  * QueryDosDevice lists the device names found in /dev; GetVersionEx answers from uname.
  */
 #include <dirent.h>
+#include <errno.h>
 #include <stdio.h>
 #include <string.h>
 #include <sys/stat.h>
@@ -67,6 +68,7 @@ int QueryDosDevice(const char *lpDeviceName, char *lpTargetPath, int ucchMax)
 
 	if (nPos < 0 || nPos + 1 > ucchMax)
 	{
+		errno = 122; /* ERROR_INSUFFICIENT_BUFFER, the last error the caller reads */
 		return 0;
 	}
 	lpTargetPath[nPos++] = '\0';

@@ -9,7 +9,7 @@ namespace WinApiLib
 		/// <summary>
 		/// List with Dos names of device
 		/// </summary>
-		[DllImport("kernel32.dll")] 
+		[DllImport("kernel32.dll", SetLastError=true)] 
 		private static extern int QueryDosDevice 
 		(string lpDeviceName, IntPtr lpTargetPath, int ucchMax); 
 
@@ -112,7 +112,7 @@ namespace WinApiLib
 							}
 							else
 							{
-								Marshal.ThrowExceptionForHR(Marshal.GetLastWin32Error());
+								throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
 							}
 						}
 					}
