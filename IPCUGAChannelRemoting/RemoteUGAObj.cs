@@ -216,21 +216,17 @@ namespace IPCUGAChannelRemoting
             // a terminator.
             str += '\r';
 
-            bool bSend = instrumentList[ind].Connector.SendCommand(str);
-            return bSend;
+            return instrumentList[ind].Connector.SendCommand(str);
         }
 
         public bool GetInBufferCount(int ind, out int n)
         {
-            bool getter = instrumentList[ind].Connector.GetInBufferCount(out n);
-            return getter;
+            return instrumentList[ind].Connector.GetInBufferCount(out n);
         }
 
         public bool GetAsciiString(int ind, ref string str, int dwTimeOut)
         {
-            bool bConnected = instrumentList[ind].Connector.bConnected;
-            bool bReceive = instrumentList[ind].Connector.Receive(ref str, dwTimeOut);
-            return bReceive;
+            return instrumentList[ind].Connector.Receive(ref str, dwTimeOut);
         }
 
         public int FlushInBuffer(int ind)
@@ -245,22 +241,20 @@ namespace IPCUGAChannelRemoting
             string str = "";
             for (int i = 0; i < 10; i++)
             {
-                bool bSend = instrumentList[ind].Connector.SendCommand("FL?\r\n");
-                bool bRecv = instrumentList[ind].Connector.Receive(ref str, 1000);
+                instrumentList[ind].Connector.SendCommand("FL?\r\n");
+                instrumentList[ind].Connector.Receive(ref str, 1000);
             }
             return 0;
         }
 
         public bool WaitAndGetInBufferCount(int ind, int nn, ref int nc, int dwMaxWaitTime)
         {
-            bool bWait = instrumentList[ind].Connector.WaitAndGetInBufferCount(nn, ref nc, dwMaxWaitTime);
-            return bWait;
+            return instrumentList[ind].Connector.WaitAndGetInBufferCount(nn, ref nc, dwMaxWaitTime);
         }
 
         public bool GetDsr(int ind)
         {
-            bool bDsr = instrumentList[ind].Connector.GetDsr();
-            return bDsr;
+            return instrumentList[ind].Connector.GetDsr();
         }
 
         public bool GetSinglePoint(int ind, ref int current, int dwMaxWaitTime)
@@ -285,8 +279,7 @@ namespace IPCUGAChannelRemoting
 
         public bool IsValid(int ind)
         {
-            bool bValid = instrumentList[ind].Connector.IsValid();
-            return bValid;
+            return instrumentList[ind].Connector.IsValid();
         }
 
         public void Lock()
