@@ -94,12 +94,9 @@ namespace UGASingleControl
                 }
             }
             bRunning = false;
-            bool retVal = false;
             // Waits up to 6000 ms for the worker to signal that it left its loop; false means it
             // had not finished in time.
-            retVal = waitHandle.WaitOne(6000, false);
-
-            return retVal;
+            return waitHandle.WaitOne(6000, false);
         }
 
         private static void ServiceFunc(object data)

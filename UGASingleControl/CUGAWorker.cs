@@ -76,7 +76,6 @@ namespace UGASingleControl
         /// </summary>
         public bool StopWork()
         {
-            bool bRet = false;
             lock (this)
             {
                 if (!bRunning)
@@ -88,13 +87,10 @@ namespace UGASingleControl
             }
             bRunning = false;//Indicate that we do not need this thread anymore.
 
-            bRet = false;
             AddTask(new CTask());//Add a simple task to awaken our thread.
             // Waits up to 6000 ms for Go to set waitHandle; a false result means the thread had
             // not finished in that time.
-            bRet = waitHandle.WaitOne(6000,false);//wait the thread to return
-
-            return bRet;
+            return waitHandle.WaitOne(6000,false);//wait the thread to return
         }
         /// <summary>
         /// This function is provided to ParameterizedThreadStart object.
