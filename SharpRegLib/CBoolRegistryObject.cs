@@ -15,7 +15,7 @@ namespace SharpRegLib
 
         public override bool Write()
         {
-            ushort value = ((bool)m_pValue.Val != false) ? (ushort)1 : (ushort)0;
+            ushort value = m_pValue.Val ? (ushort)1 : (ushort)0;
 		    return m_pKey.WriteWord(m_strName, value);
         }
 
@@ -25,7 +25,7 @@ namespace SharpRegLib
             bool bRet = m_pKey.ReadWord(m_strName, out Value);
             // Any stored value above zero reads back as true. A failed read sets the value to
             // false, because ReadWord returns zero.
-            m_pValue.Val = (Value > 0) ? true : false;
+            m_pValue.Val = Value > 0;
             return bRet;
         }
     }
