@@ -105,7 +105,6 @@ namespace CylaLin
             pane.XAxis.Scale.Min = s;
             s.AddSeconds(20);
             pane.XAxis.Scale.Max = s;
-            s = 0;
 
             graph.AxisChange();
             graph.Invalidate();
