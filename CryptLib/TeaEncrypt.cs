@@ -12,7 +12,7 @@ namespace CryptLib {
 
 			if (Data.Length == 0) { return ""; }
 
-			uint[] v = FormatKey(Key);
+			uint[] k = FormatKey(Key);
 			if (Encoding.UTF8.GetByteCount(Data) % 2 != 0) {
 				Data = Data + '\0';
 			}
@@ -24,7 +24,7 @@ namespace CryptLib {
 			for (int i = 0; i < input.Length; i += 2) {
 				toEncrypt[0] = input[i];
 				toEncrypt[1] = input[i + 1];
-				code(toEncrypt, v);
+				code(toEncrypt, k);
 				output += ConvertUIntToString(toEncrypt[0]) +
 						  ConvertUIntToString(toEncrypt[1]);
 			}
@@ -34,7 +34,7 @@ namespace CryptLib {
 		public string Decrypt(string Data, string Key) {
 			if (Data.Length == 0) { return ""; }
 
-			uint[] v = FormatKey(Key);
+			uint[] k = FormatKey(Key);
 			int positionOfOutput = 0;
 			uint[] toDecrypt = new uint[2];
 			byte[] output = new byte[Data.Length / 8 * 2];
@@ -42,7 +42,7 @@ namespace CryptLib {
 			for (int i = 0; i < Data.Length; i += 8) {
 				toDecrypt[0] = ConvertStringToUInt(Data.Substring(i, 4));
 				toDecrypt[1] = ConvertStringToUInt(Data.Substring(i + 4, 4));
-				decode(toDecrypt, v);
+				decode(toDecrypt, k);
 				output[positionOfOutput++] = (byte)toDecrypt[0];
 				output[positionOfOutput++] = (byte)toDecrypt[1];
 			}
@@ -60,12 +60,12 @@ namespace CryptLib {
 					"Key must be between 1 and 16 characters in length");
 			}
 			Key = Key.PadRight(16, ' ').Substring(0, 16);
-			uint[] v = new uint[4];
-			int positionOfv = 0;
+			uint[] k = new uint[4];
+			int positionOfk = 0;
 			for (int i = 0; i < Key.Length; i += 4) {
-				v[positionOfv++] = ConvertStringToUInt(Key.Substring(i, 4));
+				k[positionOfk++] = ConvertStringToUInt(Key.Substring(i, 4));
 			}
-			return v;
+			return k;
 		}
 
 		public void code(uint[] v, uint[] k) {
